@@ -50,6 +50,7 @@ namespace ObriRix
         private string _collapseKey;
         private string _messageId;
         private int _notificationId;
+        private static int _lastNotificationId;
         /// <summary>
         /// Static, so at most one pending notification is held for the whole process.
         /// </summary>
@@ -60,10 +61,10 @@ namespace ObriRix
         {
             get
             {
-                // A zero id stays zero, so every notification is posted with id 0 and replaces the
-                // previous one.
+                // Each object takes the next non-zero id the first time it is read, so every
+                // message stands as its own notification.
                 if (_notificationId == 0)
-                    _notificationId = 0;
+                    _notificationId = System.Threading.Interlocked.Increment(ref _lastNotificationId);
 
                 return _notificationId;
             }
@@ -130,15 +131,16 @@ namespace ObriRix
         }
 
         /// <summary>
-        /// Returns an empty string for a null message; otherwise only the opening and closing
-        /// braces, outdented by one character.
+        /// Returns an empty string for a null message; otherwise one "key = value" line for each
+        /// data entry, sorted, between braces outdented by one character.
         /// </summary>
         public static string UnravelBundle(RemoteMessage bundle, string indent)
         {
             if (bundle == null) return "";
 
             var ret = new List<string>();
-
+            foreach (var entry in bundle.Data)
+                ret.Add(indent + entry.Key + " = " + entry.Value);
 
             string NewIndent = indent.Length > 1 ? indent.Remove(0, 1) : "";
             ret.Sort();

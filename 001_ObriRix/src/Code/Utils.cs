@@ -93,7 +93,7 @@ namespace ObriRix.Code
 				// file location onto its own line.
 				st = "\n" + String.Join("\n", exception.StackTrace
 					.Split('\n')
-						.Where(query => query.Contains("at IxroVex") || query.Contains(" at RestaurantApp"))
+						.Where(query => query.Contains("at ObriRix") || query.Contains(" at RestaurantApp"))
 							.ToList()).Replace("] in ", "]\n\t   ");
 
 

@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using NorleRa.Objects;
 
 
 namespace ObriRix.Code.Adapters

@@ -1,0 +1,7 @@
+namespace NorleRa.Objects
+{
+    public class Product
+    {
+        public string Name { get; set; }
+    }
+}

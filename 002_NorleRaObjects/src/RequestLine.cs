@@ -1,0 +1,7 @@
+namespace NorleRa.Objects
+{
+    public class RequestLine
+    {
+        public double Value { get; set; }
+    }
+}
