@@ -153,7 +153,7 @@ namespace ObriRix
 
         /// <summary>
         /// Plays the bundled alert sound from the app assets; the caller owns the returned player
-        /// and must stop it.
+        /// and must stop and release it.
         /// </summary>
         public static MediaPlayer StartPlayer(Context context)
         {
@@ -165,6 +165,7 @@ namespace ObriRix
                 MediaPlayer.SetDataSource(assetfd.FileDescriptor,
                     assetfd.StartOffset,
                     assetfd.Length);
+                assetfd.Close();
 
 
                 MediaPlayer.Prepare();
@@ -176,7 +177,7 @@ namespace ObriRix
 
         /// <summary>
         /// Shows the notification dialog.
-        /// Vibrates and plays the alert sound until the dialog's OK button is pressed.
+        /// Vibrates until the dialog's OK button is pressed and plays the alert sound until the dialog closes.
         /// </summary>
         /// <param name="context">Context.</param>
         /// <param name="notificationTitle">Notification title.</param>
@@ -190,7 +191,7 @@ namespace ObriRix
             if (cActivity == null) return;
 
                     // Vibration and sound start before the dialog is posted to the UI thread; the
-                    // OK button is the only place that stops both.
+                    // OK button stops both, and the dialog's closing releases the player.
                     Vibration.Vibrate(TimeSpan.FromSeconds(20));
 
                     MediaPlayer player = NotificationObject.StartPlayer(context);
@@ -213,6 +214,7 @@ namespace ObriRix
                     alert.Dismiss();
                     player.Stop();
                 });
+                alert.DismissEvent += (d, ev) => player.Release();
 
                 alert.Show();
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
@@ -144,6 +145,7 @@ namespace Android.App
         public string Title { get; private set; }
         public string Message { get; private set; }
         public Button Button { get; private set; }
+        public event EventHandler DismissEvent;
 
         public void SetTitle(string title) => Title = title;
         public void SetMessage(string message) => Message = message;
@@ -164,7 +166,12 @@ namespace Android.App
         {
             Shown.Remove(this);
             Console.WriteLine("[dialog dismissed]");
+            // Android tells the listeners later, on the UI thread's queue.
+            SynchronizationContext.Current.Post(_ => DismissEvent?.Invoke(this, EventArgs.Empty), null);
         }
+
+        // The back key, or a tap beside the dialog, closes it without OK.
+        public void Cancel() => Dismiss();
 
         public class Builder
         {

@@ -97,6 +97,8 @@ namespace Android.Content.Res
         public SafeFileHandle FileDescriptor { get; internal set; }
         public long StartOffset { get; internal set; }
         public long Length { get; internal set; }
+
+        public void Close() => FileDescriptor.Dispose();
     }
 }
 

@@ -77,20 +77,20 @@ namespace Android.Media
 {
     public class MediaPlayer
     {
-        SafeFileHandle source;
-        long offset;
         byte[] sound;
 
         public void Reset() => sound = null;
 
+        // Reads the sound at once, so the caller may close the descriptor, as on Android.
         public void SetDataSource(SafeFileHandle fd, long offset, long length)
         {
-            source = fd;
-            this.offset = offset;
             sound = new byte[length];
+            RandomAccess.Read(fd, sound, offset);
         }
 
-        public void Prepare() => RandomAccess.Read(source, sound, offset);
+        public void Prepare()
+        {
+        }
 
         public void Start()
         {
@@ -100,6 +100,12 @@ namespace Android.Media
         public void Stop()
         {
             Console.WriteLine("[sound stopped]");
+        }
+
+        public void Release()
+        {
+            sound = null;
+            Console.WriteLine("[player released]");
         }
     }
 }

@@ -48,10 +48,14 @@ while ((line = Console.ReadLine()) != null)
                 looper.Loop(TimeSpan.FromSeconds(3));
                 break;
             case "ok":
+            case "back":
                 if (AlertDialog.Showing == null)
                     Console.WriteLine("no dialog on screen");
-                else
+                else if (words[0] == "ok")
                     AlertDialog.Showing.Button.PerformClick();
+                else
+                    AlertDialog.Showing.Cancel();
+                looper.Loop(TimeSpan.FromSeconds(3));
                 break;
             case "token":
                 FirebaseInstanceId.Instance.DeleteInstanceId();
@@ -91,7 +95,7 @@ while ((line = Console.ReadLine()) != null)
     }
     catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
     {
-        Console.WriteLine("usage: push TITLE | BODY [| key=value ...], decoy, ok, token, pause, resume, order NAME QTY ..., plus N, minus N, type N TEXT");
+        Console.WriteLine("usage: push TITLE | BODY [| key=value ...], decoy, ok, back, token, pause, resume, order NAME QTY ..., plus N, minus N, type N TEXT");
     }
 }
 
