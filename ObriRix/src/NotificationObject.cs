@@ -262,9 +262,7 @@ namespace ObriRix
 
 
 
-            // "notification" is also the name of the notification system service, so this constant
-            // works as the service key.
-            var manager = context.GetSystemService(BundleKeyNotification) as NotificationManager;
+            var manager = context.GetSystemService(Context.NotificationService) as NotificationManager;
             manager.Notify(NotificationInternalId, notification);
 
             NotificationObject.ShowNotificationDialog(context, NotificationTitle, NotificationBody);

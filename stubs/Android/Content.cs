@@ -15,12 +15,14 @@ namespace Android.Content
 {
     public class Context
     {
+        public const string NotificationService = "notification";
+
         public Resources Resources { get; } = new Resources();
         public AssetManager Assets { get; } = new AssetManager();
 
         public object GetSystemService(string name)
         {
-            return name == "notification" ? NotificationManager.Device : null;
+            return name == NotificationService ? NotificationManager.Device : null;
         }
     }
 
