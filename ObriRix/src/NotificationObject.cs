@@ -249,7 +249,7 @@ namespace ObriRix
 
             //The Notification IconLarge Should Be 128 X 128
             //The Notification IconSmall Should Be 72 X 72
-            int notify_icon = (int)Android.OS.Build.VERSION.SdkInt >= 23 ? Resource.Drawable.icon128 : Resource.Drawable.icon128;
+            int notify_icon = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? Resource.Drawable.icon128 : Resource.Drawable.icon128;
             var notification = new Notification.Builder(context)
                 .SetDefaults(NotificationDefaults.None)
                 .SetContentIntent(pending)
