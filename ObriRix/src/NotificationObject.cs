@@ -236,11 +236,10 @@ namespace ObriRix
             await  Task.Delay(10);
             DroidManager.Context = context;
 
-            var bundle = Bundle;
             // NewTask with ClearTask restarts MainActivity in a fresh task and passes the message
             // under UniversalKey.
             var intentDone = new Intent(context, typeof(MainActivity))
-                .PutExtra(UniversalKey, bundle)
+                .PutExtra(UniversalKey, Bundle)
                 .SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
 
             // Request code 0 with OneShot: each new notification's intent takes the place of the
@@ -277,9 +276,7 @@ namespace ObriRix
         /// </summary>
         public static void NotifyDecoy(Context context, long orderId = 0, long reservationId = 0)
         {
-            RemoteMessage remote = null;
-
-            var notification = new NotificationObject(remote)
+            var notification = new NotificationObject(null)
             {
                 _sentDate = DateTime.Now,
                 _collapseKey = "_collapseKey",
