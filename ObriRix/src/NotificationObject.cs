@@ -157,22 +157,22 @@ namespace ObriRix
         /// </summary>
         public static MediaPlayer StartPlayer(Context context)
         {
-            MediaPlayer MediaPlayer = new MediaPlayer();
+            MediaPlayer mediaPlayer = new MediaPlayer();
             var assetfd = context.Assets.OpenFd("MorseCode.mp3");
             if (assetfd != null)
             {
-                MediaPlayer.Reset();
-                MediaPlayer.SetDataSource(assetfd.FileDescriptor,
+                mediaPlayer.Reset();
+                mediaPlayer.SetDataSource(assetfd.FileDescriptor,
                     assetfd.StartOffset,
                     assetfd.Length);
                 assetfd.Close();
 
 
-                MediaPlayer.Prepare();
-                MediaPlayer.Start();
+                mediaPlayer.Prepare();
+                mediaPlayer.Start();
             }
 
-            return MediaPlayer;
+            return mediaPlayer;
         }
 
         /// <summary>

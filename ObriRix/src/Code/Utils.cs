@@ -93,7 +93,7 @@ namespace ObriRix.Code
 				// file location onto its own line.
 				st = "\n" + String.Join("\n", exception.StackTrace
 					.Split('\n')
-						.Where(query => query.Contains("at ObriRix") || query.Contains(" at RestaurantApp"))
+						.Where(line => line.Contains("at ObriRix") || line.Contains(" at RestaurantApp"))
 							.ToList()).Replace("] in ", "]\n\t   ");
 
 
