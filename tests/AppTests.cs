@@ -51,7 +51,7 @@ namespace ObriRix.Tests
 
         static Notification Posted(string title)
         {
-            var manager = (NotificationManager)new MainActivity().GetSystemService("notification");
+            var manager = (NotificationManager)new MainActivity().GetSystemService(Android.Content.Context.NotificationService);
             return manager.Posted.Values.Single(n => n.Title == title);
         }
 
